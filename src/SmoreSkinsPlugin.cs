@@ -158,6 +158,8 @@ namespace SmoreSkins
 
             self.SetStringByToken("VALBENIX_SKIN_ARTIFICERMINTEDDEF_NAME", "Minted");
 
+            self.SetStringByToken("VALBENIX_SKIN_LOADERMELONDEF_NAME", "Melon");
+
             self.SetStringByToken("VALBENIX_SKIN_MERCENARYDYINGSTARDEF_NAME", "Dying Star");
 
             self.SetStringByToken("VALBENIX_SKIN_ENGINEERMOLTENTURRETDEF_NAME", "Turret");
