@@ -66,7 +66,7 @@ namespace RoR2
 
         public static BodyIndex FindBodyIndex(string bodyName) => (BodyIndex)Array.FindIndex(bodyPrefabs, p => p.name == bodyName);
 
-        public static GameObject GetBodyPrefab(BodyIndex bodyIndex) => bodyPrefabs[(int)bodyIndex];
+        internal static GameObject GetBodyPrefab(BodyIndex bodyIndex) => bodyPrefabs[(int)bodyIndex];
     }
 
     public static class SkinCatalog
