@@ -82,7 +82,7 @@ namespace SmoreSkins.Example
             {
                 Console.WriteLine(body.name);
 
-                foreach (SkinDef skin in body.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>().skins)
+                foreach (SkinDef skin in SkinCatalog.FindSkinsForBody(BodyCatalog.FindBodyIndex(body.name)))
                 {
                     Console.WriteLine($"  {skin.name} \"{english.GetString(skin.nameToken)}\" icon: {skin.icon?.name ?? "none"}, base skin: {skin.baseSkins?[0].name ?? "none"}");
 
