@@ -2152,9 +2152,9 @@ namespace SmoreSkins
 
             try
             {
-                GameObject engiTurretBody = BodyCatalog.FindBodyPrefab(bodyName);
+                GameObject engiWalkerTurretBody = BodyCatalog.FindBodyPrefab(bodyName);
 
-                if (!engiTurretBody)
+                if (!engiWalkerTurretBody)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin because \"{bodyName}\" doesn't exist");
 
@@ -2163,9 +2163,9 @@ namespace SmoreSkins
 
 
 
-                ModelLocator engiTurretBodyModelLocator = engiTurretBody.GetComponent<ModelLocator>();
+                ModelLocator engiWalkerTurretBodyModelLocator = engiWalkerTurretBody.GetComponent<ModelLocator>();
 
-                if (!engiTurretBodyModelLocator)
+                if (!engiWalkerTurretBodyModelLocator)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
 
@@ -2174,11 +2174,11 @@ namespace SmoreSkins
 
 
 
-                GameObject engiTurretModel = engiTurretBodyModelLocator.modelTransform.gameObject;
+                GameObject engiWalkerTurretModel = engiWalkerTurretBodyModelLocator.modelTransform.gameObject;
 
-                ModelSkinController engiTurretModelSkinController = engiTurretModel ? engiTurretModel.GetComponent<ModelSkinController>() : null;
+                ModelSkinController engiWalkerTurretModelSkinController = engiWalkerTurretModel ? engiWalkerTurretModel.GetComponent<ModelSkinController>() : null;
 
-                if (!engiTurretModelSkinController)
+                if (!engiWalkerTurretModelSkinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
 
@@ -2187,9 +2187,9 @@ namespace SmoreSkins
 
 
 
-                Renderer[] engiTurretRenderers = engiTurretModel.GetComponentsInChildren<Renderer>(true);
+                Renderer[] engiWalkerTurretRenderers = engiWalkerTurretModel.GetComponentsInChildren<Renderer>(true);
 
-                Light[] engiTurretLights = engiTurretModel.GetComponentsInChildren<Light>(true);
+                Light[] engiWalkerTurretLights = engiWalkerTurretModel.GetComponentsInChildren<Light>(true);
 
 
 
@@ -2209,13 +2209,13 @@ namespace SmoreSkins
 
                 engineerMoltenTurretWalkerDef.nameToken = "VALBENIX_SKIN_ENGINEERMOLTENTURRETWALKERDEF_NAME";
 
-                engineerMoltenTurretWalkerDef.rootObject = engiTurretModel;
+                engineerMoltenTurretWalkerDef.rootObject = engiWalkerTurretModel;
 
 
 
                 TryCatchThrow("Base Skins", () => engineerMoltenTurretWalkerDef.baseSkins = new SkinDef[]
                 {
-                    ThrowIfOutOfBounds(0, "Index 0 is out of bounds of skins array", engiTurretModelSkinController.skins, 0),
+                    ThrowIfOutOfBounds(0, "Index 0 is out of bounds of skins array", engiWalkerTurretModelSkinController.skins, 0),
                 });
 
                 TryCatchThrow("Unlockable Name", () => engineerMoltenTurretWalkerDef.unlockableDef = null);
@@ -2232,7 +2232,7 @@ namespace SmoreSkins
 
                         ignoreOverlays = false,
 
-                        renderer = ThrowIfNull(0, "There is no renderer with the name \"EngiWalkerTurretMesh\"", engiTurretRenderers.FirstOrDefault(r => r.name == "EngiWalkerTurretMesh"))
+                        renderer = ThrowIfNull(0, "There is no renderer with the name \"EngiWalkerTurretMesh\"", engiWalkerTurretRenderers.FirstOrDefault(r => r.name == "EngiWalkerTurretMesh"))
                     },
                 });
 
@@ -2246,9 +2246,9 @@ namespace SmoreSkins
 
 
 
-                Array.Resize(ref engiTurretModelSkinController.skins, engiTurretModelSkinController.skins.Length + 1);
+                Array.Resize(ref engiWalkerTurretModelSkinController.skins, engiWalkerTurretModelSkinController.skins.Length + 1);
 
-                engiTurretModelSkinController.skins[engiTurretModelSkinController.skins.Length - 1] = engineerMoltenTurretWalkerDef;
+                engiWalkerTurretModelSkinController.skins[engiWalkerTurretModelSkinController.skins.Length - 1] = engineerMoltenTurretWalkerDef;
             }
             catch (FieldException e)
             {
