@@ -14,7 +14,7 @@ namespace MonoMod.RuntimeDetour.HookGen
     {
         private static readonly Harmony harmony = new Harmony("MonoMod.RuntimeDetour.HookGen");
 
-        private static readonly Dictionary<MethodBase, Delegate> hooks = new Dictionary<MethodBase, Delegate>();
+        private static readonly Dictionary<MethodBase, (Delegate hook, Delegate orig)> hooks = new Dictionary<MethodBase, (Delegate hook, Delegate orig)>();
 
         [ThreadStatic]
         private static MethodBase runningOriginal;
@@ -27,7 +27,17 @@ namespace MonoMod.RuntimeDetour.HookGen
         {
             bool patched = hooks.ContainsKey(method);
 
-            hooks[method] = hook;
+            Type origType = hook.Method.GetParameters()[0].ParameterType;
+
+            ParameterExpression[] parameters = origType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+
+            Delegate orig = Expression.Lambda(origType, Expression.Call(typeof(HookEndpointManager).GetMethod(nameof(RunOriginal), BindingFlags.NonPublic | BindingFlags.Static),
+                                                                        Expression.Constant(method, typeof(MethodBase)),
+                                                                        Expression.Convert(parameters[0], typeof(object)),
+                                                                        Expression.NewArrayInit(typeof(object), parameters.Skip(1).Select(p => Expression.Convert(p, typeof(object))))),
+                                              parameters).Compile();
+
+            hooks[method] = (hook, orig);
 
             if (!patched)
                 harmony.Patch(method, prefix: new HarmonyMethod(typeof(HookEndpointManager).GetMethod(nameof(Prefix), BindingFlags.NonPublic | BindingFlags.Static)));
@@ -43,17 +53,7 @@ namespace MonoMod.RuntimeDetour.HookGen
                 return true;
             }
 
-            Delegate hook = hooks[__originalMethod];
-
-            Type origType = hook.Method.GetParameters()[0].ParameterType;
-
-            ParameterExpression[] parameters = origType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-
-            Delegate orig = Expression.Lambda(origType, Expression.Call(typeof(HookEndpointManager).GetMethod(nameof(RunOriginal), BindingFlags.NonPublic | BindingFlags.Static),
-                                                                        Expression.Constant(__originalMethod, typeof(MethodBase)),
-                                                                        Expression.Convert(parameters[0], typeof(object)),
-                                                                        Expression.NewArrayInit(typeof(object), parameters.Skip(1).Select(p => Expression.Convert(p, typeof(object))))),
-                                              parameters).Compile();
+            (Delegate hook, Delegate orig) = hooks[__originalMethod];
 
             hook.DynamicInvoke(new object[] { orig, __instance }.Concat(__args).ToArray());
 
