@@ -72,16 +72,24 @@ namespace BepInEx.Configuration
     {
         private readonly string path;
 
-        public ConfigFile(string path) => this.path = path;
+        private readonly List<string> lines;
 
         /// <summary>
-        /// Reads the entry from the file. An entry the file lacks is added with the default value
-        /// and saved; a value that doesn't read as a T gives the default.
+        /// Reads the file once, if it exists.
+        /// </summary>
+        public ConfigFile(string path)
+        {
+            this.path = path;
+
+            lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path)) : new List<string>();
+        }
+
+        /// <summary>
+        /// Reads the entry from the file's lines. An entry the file lacks is added with the default
+        /// value and saved; a value that doesn't read as a T gives the default.
         /// </summary>
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue)
         {
-            List<string> lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path)) : new List<string>();
-
             int sectionLine = lines.FindIndex(l => l.Trim() == $"[{section}]");
 
             for (int i = sectionLine + 1; sectionLine >= 0 && i < lines.Count && !lines[i].Trim().StartsWith("["); i++)
